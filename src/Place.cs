@@ -1,0 +1,10 @@
+using UnityEngine;
+using System;
+
+[System.Serializable]
+public class Place
+{
+    public string placeId;
+    public string placeName;
+    public Sprite placeSprite;
+}

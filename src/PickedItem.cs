@@ -1,4 +1,3 @@
-using Backend;
 using TMPro;
 using UnityEngine;
 

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The example's scenes, driven as the example drives them; one world, so one test at a time.
+public abstract class GameTest
+{
+    static GameTest()
+    {
+        Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), $"storage-room-test-{Environment.ProcessId}.json"));
+    }
+
+    protected static string Boot(bool keepSave = false)
+    {
+        if (!keepSave) PlayerPrefs.DeleteAll();
+        UnityEngine.Random.InitState(7);
+        return Program.Boot();
+    }
+
+    protected static string Do(params string[] commands) => string.Concat(commands.Select(Program.Execute));
+
+    // 새 게임의 첫날을 3배속으로 끝까지: 저장되고 NPC 선택이 열린다
+    protected static string PlayFirstDay()
+    {
+        Boot();
+        return Do("click startButton", "key a", "key a", "wait 30");
+    }
+
+    protected static string SlotContents() => string.Join(" ", SlotManager.Instance.slots
+        .Where(s => s.isItemExist).Select(s => $"{s.item.ID}:{s.num}").OrderBy(s => s));
+
+    protected static Slot SlotWith(string itemId) => SlotManager.Instance.slots.First(s => s.isItemExist && s.item.ID == itemId);
+
+    protected static Slot EmptySlotNear(Slot slot) => SlotManager.Instance.slots
+        .Where(s => !s.isItemExist).OrderBy(s => Vector3.Distance(s.transform.position, slot.transform.position)).First();
+
+    // 집는 점이 그 슬롯 위에 오도록 방향키로 걷는다
+    protected static void WalkTo(Slot slot)
+    {
+        Transform player = GameManager.Instance.pickedItem.transform.parent;
+        Vector3 target = slot.transform.position;
+        for (int i = 0; i < 4 && Math.Abs(GameManager.Instance.pickedItem.transform.position.x - target.x) > 0.1f; i++)
+        {
+            float x = player.position.x;
+            if (target.x - 0.5f - x > 0.07f) Hold("rightArrow", target.x - 0.5f - x);
+            else if (x - target.x - 0.5f > 0.07f) Hold("leftArrow", x - target.x - 0.5f);
+            else Hold(target.x > x ? "leftArrow" : "rightArrow", 0.5f);
+        }
+        float dy = target.y - GameManager.Instance.pickedItem.transform.position.y;
+        if (Math.Abs(dy) > 0.07f) Hold(dy > 0 ? "upArrow" : "downArrow", Math.Abs(dy));
+    }
+
+    static void Hold(string key, float distance) =>
+        Do(FormattableString.Invariant($"hold {key} {distance / 7f:F4}"));
+}

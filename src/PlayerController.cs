@@ -180,6 +180,54 @@ public class PlayerController : MonoBehaviour
 
     void OnEntranceOne(InputAction.CallbackContext context)
     {
-        
+        if (GameManager.Instance.isPicking)
+        {
+            // 입구가 비었거나 같은 아이템이면 하나만 넣기
+            if (GameManager.Instance.itemInEntrance.num == 0 || GameManager.Instance.itemInEntrance.item == pickedItem.item)
+            {
+                GameManager.Instance.itemInEntrance.item = pickedItem.item;
+                GameManager.Instance.itemInEntrance.num += 1;
+                pickedItem.num -= 1;
+
+                UIManager.Instance.ShowItemInEntrance();
+
+                if (pickedItem.num == 0)
+                {
+                    pickedItem.item = null;
+                    pickedItem.Hide();
+                    GameManager.Instance.isPicking = false;
+                }
+                else
+                {
+                    pickedItem.SetNum();
+                }
+
+                GameManager.Instance.NotifyItemPlacedInEntrance();
+            }
         }
+        else
+        {
+            // 입구에서 하나만 꺼내기
+            if (GameManager.Instance.itemInEntrance.num > 0)
+            {
+                pickedItem.item = GameManager.Instance.itemInEntrance.item;
+                pickedItem.num = 1;
+                GameManager.Instance.itemInEntrance.num -= 1;
+
+                pickedItem.Show();
+                GameManager.Instance.isPicking = true;
+
+                if (GameManager.Instance.itemInEntrance.num == 0)
+                {
+                    GameManager.Instance.itemInEntrance.item = null;
+                    UIManager.Instance.HideItemInEntrance();
+                    GameManager.Instance.NotifyEntranceItemTaken();
+                }
+                else
+                {
+                    UIManager.Instance.SetNumItemInEntrance();
+                }
+            }
+        }
+    }
 }

@@ -113,6 +113,10 @@ public class UIManager : Singleton<UIManager>
 
     public void RefreshFromGameState()
     {
+        UpdateTimeText(GameManager.Instance.currentHour, GameManager.Instance.currentMinute);
+        HandleTrustChanged(GameManager.Instance.trust);
+        HandleTierChanged(GameManager.Instance.GetTrustTier(GameManager.Instance.trust));
+        HandleEntranceContentsChanged();
     }
 
     private void UpdateTimeText(int hour, int minute)

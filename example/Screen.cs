@@ -74,15 +74,13 @@ public static class Screen
     static Dictionary<string, GameObject> Names()
     {
         var objects = Host.Objects.ToList();
-        string Own(GameObject go)
-        {
-            Transform parent = go.transform.parent;
-            if (parent == null) return go.name;
-            var same = Enumerable.Range(0, parent.childCount).Select(parent.GetChild).Where(c => c.name == go.name).ToList();
-            return same.Count > 1 ? $"{go.name}[{same.IndexOf(go.transform)}]" : go.name;
-        }
-        var own = objects.ToDictionary(go => go, Own);
-        var counts = own.Values.GroupBy(n => n).ToDictionary(g => g.Key, g => g.Count());
+        var own = objects.ToDictionary(go => go, go => go.name);
+        foreach (var parent in objects)
+            foreach (var same in Enumerable.Range(0, parent.transform.childCount).Select(i => parent.transform.GetChild(i).gameObject)
+                .GroupBy(child => child.name).Where(g => g.Count() > 1))
+                foreach (var (child, i) in same.Select((child, i) => (child, i)))
+                    own[child] = $"{child.name}[{i}]";
+        var counts = objects.Select(go => own[go]).GroupBy(n => n).ToDictionary(g => g.Key, g => g.Count());
         var names = new Dictionary<string, GameObject>();
         foreach (var go in objects)
         {

@@ -452,6 +452,7 @@ public class GameManager : Singleton<GameManager>
                 ApplyTrustChange(-trustLossOnFail);
             }
         }
+        _activeGiveTasks.RemoveAll(task => task.isFailed);
 
         if (_pendingDay == null) return;
 

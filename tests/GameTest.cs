@@ -30,6 +30,19 @@ public abstract class GameTest
         return Do("click startButton", "key a", "key a", "wait 30");
     }
 
+    // 게임 시각이 hour:minute 에 이를 때까지, 보인 것을 모두 모아서
+    protected static string WaitUntil(int hour, int minute)
+    {
+        var seen = new System.Text.StringBuilder();
+        for (int i = 0; i < 3000 && GameManager.Instance.currentHour * 60 + GameManager.Instance.currentMinute < hour * 60 + minute; i++)
+            seen.Append(Do("wait 0.1"));
+        return seen.ToString();
+    }
+
+    // NPC 선택 창에서 그 이름의 자리
+    protected static string Choice(string npcName) => "chooseButton[" + Enumerable.Range(0, 3)
+        .First(i => Screen.Find($"nameText[{i}]").GetComponent<TMPro.TextMeshProUGUI>().text == npcName) + "]";
+
     protected static string SlotContents() => string.Join(" ", SlotManager.Instance.slots
         .Where(s => s.isItemExist).Select(s => $"{s.item.ID}:{s.num}").OrderBy(s => s));
 

@@ -22,13 +22,12 @@ public class SceneTests : GameTest
     public void ContinueLoadsTheSaveAndOpensTheNpcChoiceFirst()
     {
         PlayFirstDay();
-        int trust = GameManager.Instance.trust;
-        string layout = SlotContents();
+        (int trust, int day, string layout) = (GameManager.Instance.trust, GameManager.Instance.currentDay, SlotContents());
         Boot(keepSave: true);
 
         string screen = Do("click startButton");
         Assert.Contains("keepNpcButton: button", screen);
-        Assert.Equal((trust, layout), (GameManager.Instance.trust, SlotContents()));
+        Assert.Equal((trust, day, layout), (GameManager.Instance.trust, GameManager.Instance.currentDay, SlotContents()));
         Assert.Contains($"TMP_currentTrustText: \"{trust}\"", screen);
 
         Assert.Contains("NPCTalkText: \"좋은 아침이에요!\"", Do("click keepNpcButton"));

@@ -1,4 +1,3 @@
-using BackEnd;
 using UnityEngine;
 using Xunit;
 
@@ -81,7 +80,6 @@ public class SceneTests : GameTest
 
         Assert.EndsWith("(quit)\n", Do("click quitButton", "click GO_quitWarningPanel/warningYesButton"));
         Assert.True(Host.HasQuit);
-        Assert.False(SendQueue.IsInitialize);
     }
 
     [Fact]

@@ -24,7 +24,7 @@ public static class Program
 
     static bool _registered;
 
-    // 처음부터: 로비를 불러와 첫 프레임을 돌리고 화면 전체를 돌려준다
+    // From the start: loads Lobby, runs its first frame and returns the whole screen
     public static string Boot()
     {
         if (!_registered)
@@ -76,12 +76,12 @@ public static class Program
             default:
                 return $"? unknown command: {line}\n";
         }
-        // 새 씬은 한 프레임 더: Start가 돈 다음의 화면
+        // A new scene gets one more frame: the screen after its Start
         if (Screen.SceneChanged && !Host.HasQuit) Host.Step();
         return note + Screen.Changes(look: false) + (Host.HasQuit ? "(quit)\n" : "");
     }
 
-    // 화면에 보이는 것만 누르거나 바꿀 수 있다
+    // Only what is shown can be clicked or changed
     static string Use<T>(string name, Func<T, bool> usable, Action<T> use) where T : Behaviour
     {
         var target = Screen.Find(name)?.GetComponent<T>();

@@ -70,7 +70,7 @@ public static class Screen
         return shown;
     }
 
-    // 이름이 겹치면 형제 사이의 순번을, 그래도 겹치면 부모의 이름을 붙인다
+    // A name shared by siblings gets their index; one still shared gets its parent's name in front
     static Dictionary<string, GameObject> Names()
     {
         var objects = Host.Objects.ToList();

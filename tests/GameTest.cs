@@ -23,14 +23,14 @@ public abstract class GameTest
 
     protected static string Do(params string[] commands) => string.Concat(commands.Select(Program.Execute));
 
-    // 새 게임의 첫날을 3배속으로 끝까지: 저장되고 NPC 선택이 열린다
+    // A new game's first day played out at 3x: it saves and opens the NPC choice
     protected static string PlayFirstDay()
     {
         Boot();
         return Do("click startButton", "key a", "key a", "wait 30");
     }
 
-    // 게임 시각이 hour:minute 에 이를 때까지, 보인 것을 모두 모아서
+    // Runs until the game clock reaches hour:minute; returns all that was shown
     protected static string WaitUntil(int hour, int minute)
     {
         var seen = new System.Text.StringBuilder();
@@ -39,7 +39,7 @@ public abstract class GameTest
         return seen.ToString();
     }
 
-    // NPC 선택 창에서 그 이름의 자리
+    // The choose button of the NPC so named
     protected static string Choice(string npcName) => "chooseButton[" + Enumerable.Range(0, 3)
         .First(i => Screen.Find($"nameText[{i}]").GetComponent<TMPro.TextMeshProUGUI>().text == npcName) + "]";
 
@@ -51,7 +51,7 @@ public abstract class GameTest
     protected static Slot EmptySlotNear(Slot slot) => SlotManager.Instance.slots
         .Where(s => !s.isItemExist).OrderBy(s => Vector3.Distance(s.transform.position, slot.transform.position)).First();
 
-    // 집는 점이 그 슬롯 위에 오도록 방향키로 걷는다
+    // Walks with the arrow keys until the pick point is over the slot
     protected static void WalkTo(Slot slot)
     {
         Transform player = GameManager.Instance.pickedItem.transform.parent;

@@ -49,7 +49,6 @@ namespace BackEnd
         internal static readonly Dictionary<string, User> users = new Dictionary<string, User>();
         internal static User current;
         static int _inDates;
-        static bool _initialized;
 
         public static BMember BMember { get; } = new BMember();
         public static GameData GameData { get; } = new GameData();
@@ -59,11 +58,7 @@ namespace BackEnd
         public static string UserNickName => current?.nickname;
 
         // A second call keeps the state
-        public static BackendReturnObject Initialize()
-        {
-            _initialized = true;
-            return Ok("200");
-        }
+        public static BackendReturnObject Initialize() => Ok("200");
 
         internal static string NewInDate() => $"{DateTime.UtcNow:yyyy-MM-ddTHH:mm:ss.fffZ}-{++_inDates}";
         internal static BackendReturnObject Ok(string code) => new BackendReturnObject(code, "Success");

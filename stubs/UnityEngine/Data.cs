@@ -16,10 +16,9 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float time => (float)Host.time;
     }
 
-    // 파일에 보관: 세이브가 프로그램보다 오래 남는다. PLAYERPREFS_PATH 가 그 파일을 가리킨다
+    // Kept in a file, so that a save outlives the program; PLAYERPREFS_PATH points at that file
     public static class PlayerPrefs
     {
         static Dictionary<string, string> _values;
@@ -101,7 +100,7 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        // 프레임이 끝날 때 유지되지 않는 오브젝트를 모두 없애고 등록된 씬을 짓는다
+        // At the end of the frame: every object not kept goes, and the registered scene is built
         public static void LoadScene(string sceneName) => Host.LoadScene(sceneName);
     }
 }

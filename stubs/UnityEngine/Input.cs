@@ -7,10 +7,7 @@ namespace UnityEngine.InputSystem
 {
     public class InputAction
     {
-        public struct CallbackContext
-        {
-            public InputAction action;
-        }
+        public struct CallbackContext { }
 
         internal static readonly List<InputAction> enabledActions = new List<InputAction>();
         readonly List<string> _keys = new List<string>();
@@ -64,7 +61,7 @@ namespace UnityEngine.InputSystem
 
         internal void Press(string key)
         {
-            if (_keys.Contains(key)) performed?.Invoke(new CallbackContext { action = this });
+            if (_keys.Contains(key)) performed?.Invoke(new CallbackContext());
         }
     }
 

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero => new Vector2(0, 0);
         public float magnitude => MathF.Sqrt(x * x + y * y);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -54,10 +53,10 @@ namespace UnityEngine
         static System.Random _random = new System.Random();
 
         public static void InitState(int seed) => _random = new System.Random(seed);
-        // int: max 제외
+        // int: max exclusive
         public static int Range(int minInclusive, int maxExclusive) =>
             maxExclusive <= minInclusive ? minInclusive : _random.Next(minInclusive, maxExclusive);
-        // float: max 포함
+        // float: max inclusive
         public static float Range(float minInclusive, float maxInclusive) =>
             minInclusive + (float)_random.NextDouble() * (maxInclusive - minInclusive);
     }

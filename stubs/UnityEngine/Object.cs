@@ -22,7 +22,7 @@ namespace UnityEngine
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => name;
 
-        // 원본의 자식과 컴포넌트를 함께 복제하고, 원본 내부를 가리키던 참조는 복제본을 가리키게 한다
+        // Clones the children and components too; references into the original point into the clone
         public static GameObject Instantiate(GameObject original, Transform parent)
         {
             var map = new Dictionary<Object, Object>();
@@ -105,8 +105,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-
-        public static GameObject Find(string name) => Host.world.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 
     public class Component : Object

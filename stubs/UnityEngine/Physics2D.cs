@@ -14,7 +14,7 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector2 offset;
 
-        // 겹치는 다른 활성 콜라이더를 results에 채우고 그 수를 돌려준다
+        // Fills results with the other active colliders that overlap this one; returns their count
         public int Overlap(ContactFilter2D contactFilter, Collider2D[] results)
         {
             int count = 0;
@@ -50,7 +50,7 @@ namespace UnityEngine
     {
         public Vector2[] points = new Vector2[0];
 
-        // 선분들 중 하나라도 상자를 지나는가 (Liang–Barsky)
+        // Does any segment cross the box (Liang–Barsky)
         internal bool Touches(BoxCollider2D box)
         {
             Vector2 origin = (Vector2)transform.position + offset, c = box.Center;

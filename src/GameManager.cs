@@ -458,6 +458,7 @@ public class GameManager : Singleton<GameManager>
 
         _activeDay = _pendingDay;
         _pendingDay = null;
+        currentPlace = PlaceDatabase.Instance.GetPlaceById(_activeDay.Value.template.wakePlaceId);
 
         BuildDayEvents(_activeDay.Value, currentDay);
         ScheduleNextPlaceReveal();

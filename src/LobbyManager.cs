@@ -26,7 +26,7 @@ public class LobbyManager : MonoBehaviour
 
     private void Start()
     {
-        audioManager.Init();
+        AudioManager.Instance.Init();
         SaveManager.ApplyAudioSettingsIfSaved();
         bgmSlider.Init();
         sfxSlider.Init();

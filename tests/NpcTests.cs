@@ -133,6 +133,7 @@ public class NpcTests : GameTest
         string met = Do($"click {Choice("단골손님")}");
         Assert.Equal("I_0005:20", SlotContents());
         Assert.Contains("NPCTalkText: \"처음 뵙겠습니다.\"", met);
+        Assert.Contains("Image_outside: image 창고 앞", Do("click outsideButton", "click closeOutsideButton"));
         Assert.Contains("TMP_timeText: \"08:31\"", Do("wait 1"));
 
         Do("key a", "key a", "wait 30");

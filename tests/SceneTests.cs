@@ -90,7 +90,9 @@ public class SceneTests : GameTest
         Assert.Contains("GO_returnWarningPanel shown", Do("click returnButton"));
         Assert.Contains("GO_returnWarningPanel hidden", Do("click warningNoButton"));
 
-        Assert.Contains("== Lobby ==", Do("click returnButton", "click warningYesButton"));
+        string lobby = Do("click returnButton", "click warningYesButton");
+        Assert.Contains("== Lobby ==", lobby);
+        Assert.DoesNotContain("♪ defaultBGM", lobby);
         Assert.Null(GameManager.Instance);
         Assert.Contains("== GameScene ==", Do("click startButton"));
     }

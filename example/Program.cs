@@ -18,7 +18,10 @@ public static class Program
         Console.Write(Boot());
         string line;
         while (!Host.HasQuit && (line = Console.ReadLine()) != null)
-            Console.Write(Execute(line));
+        {
+            try { Console.Write(Execute(line)); }
+            catch (FormatException) { Console.Write($"? not a number: {line}\n"); }
+        }
         if (!Host.HasQuit) Host.Quit();
     }
 
@@ -53,8 +56,9 @@ public static class Program
                 Host.Step();
                 break;
             case "hold":
+                float held = Seconds(Arg(2));
                 Keyboard.current.Press(Arg(1));
-                Host.Run(Seconds(Arg(2)));
+                Host.Run(held);
                 Keyboard.current.Release(Arg(1));
                 Host.Step();
                 break;

@@ -59,9 +59,14 @@ public class AudioManager : Singleton<AudioManager>
     public void PlayBGM(AudioClip clip)
     {
         if (clip == null) return;
+        // 페이드 아웃 중이면 멈추고 볼륨 복구
+        if (_fadeRoutine != null)
+        {
+            StopCoroutine(_fadeRoutine);
+            _fadeRoutine = null;
+            _bgmSource.volume = _bgmVolume;
+        }
         if (_currentBGMClip == clip && _bgmSource.isPlaying) return;
-
-        if (_fadeRoutine != null) StopCoroutine(_fadeRoutine);
 
         _bgmSource.clip = clip;
         _bgmSource.Play();
@@ -99,7 +104,7 @@ public class AudioManager : Singleton<AudioManager>
 
         _bgmSource.Stop();
         _currentBGMClip = null;
-        _bgmSource.volume = startVolume;
+        _bgmSource.volume = _bgmVolume;
         _fadeRoutine = null;
     }
 

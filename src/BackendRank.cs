@@ -43,7 +43,7 @@ public class BackendRank
         }
 
         foreach (var row in bro.FlattenRows())
-            ranks[row["nickname"]] = row["score"];
+            ranks[row["nickname"].ToString()] = row["score"].ToString();
         return ranks;
     }
 }

@@ -352,6 +352,7 @@ public class GameManager : Singleton<GameManager>
         int dayOffset = dayIndex * 24 * 60;
         int wakeTotal  = day.wakeHour  * 60 + day.wakeMinute;
         int sleepTotal = day.sleepHour * 60 + day.sleepMinute;
+        if (sleepTotal <= wakeTotal) sleepTotal += 24 * 60;  // 자정을 넘겨 자는 날
 
         var events = new List<ScheduledEvent>();
 
@@ -415,7 +416,7 @@ public class GameManager : Singleton<GameManager>
                 }
                 else
                 {
-                    _waitingTaskEvent = next;
+                    _waitingTaskEvents.Enqueue(next);
                 }
             }
         }
@@ -425,7 +426,7 @@ public class GameManager : Singleton<GameManager>
     {
         yield return new WaitForSeconds(sleepMessageDisplaySeconds);
         FailAllActiveTasks();
-        _waitingTaskEvent = null;
+        _waitingTaskEvents.Clear();
         _pendingPlaceChange = null;
         ForceStoreCarriedItemsBeforeNpcSwitch();
         SaveManager.Save();
@@ -494,15 +495,14 @@ public class GameManager : Singleton<GameManager>
         SubmitItemsFromEntrance();  // 아이템을 입구에 놓은 채 기다리지 않도록 즉시 확인
     }
     
-    private ScheduledEvent? _waitingTaskEvent;
+    private Queue<ScheduledEvent> _waitingTaskEvents = new Queue<ScheduledEvent>();
 
     private void TrySpawnNextWaitingTask()
     {
         if (IsTaskInProgress) return;
-        if (_waitingTaskEvent == null) return;
+        if (_waitingTaskEvents.Count == 0) return;
 
-        var next = _waitingTaskEvent.Value;
-        _waitingTaskEvent = null;
+        var next = _waitingTaskEvents.Dequeue();
 
         if (next.type == ScheduleEventType.NPCRequest)
             SpawnTodoTask(next.taskId, next.place);
@@ -641,11 +641,11 @@ public class GameManager : Singleton<GameManager>
         Place nextPlace = null;
         int nextTriggerMinutes = -1;
 
-        // 대기 중인 과제 이벤트가 있으면 그것을 예고
-        if (_waitingTaskEvent != null)
+        // 대기 중인 과제 이벤트가 있으면 가장 먼저 온 것을 예고
+        if (_waitingTaskEvents.Count > 0)
         {
-            nextPlace = _waitingTaskEvent.Value.place;
-            nextTriggerMinutes = _waitingTaskEvent.Value.triggerTotalMinutes;
+            nextPlace = _waitingTaskEvents.Peek().place;
+            nextTriggerMinutes = _waitingTaskEvents.Peek().triggerTotalMinutes;
         }
         else if (_todayEvents.Count > 0)
         {
@@ -724,6 +724,9 @@ public class GameManager : Singleton<GameManager>
                 TryStartDeadlineAlert(task, remainingMinutes);
             }
         }
+        // 실패한 배달은 진행 중인 과제에서 빼고, 대기 중인 요청을 스폰
+        if (_activeGiveTasks.RemoveAll(task => task.isFailed) > 0)
+            ResolveAfterTaskEnd();
     }
     
     public TrustTier GetTrustTier(int trustValue)
@@ -957,10 +960,10 @@ public class GameManager : Singleton<GameManager>
 
         OnEntranceContentsChanged?.Invoke();
         
-        // 입구가 비워졌으면 대기 중인 다음 배달 아이템을 바로 보여준다
+        // 입구가 비워졌으면 배달 아이템은 받은 것으로 치고 대기 중인 다음 배달 아이템을 바로 보여준다
         if (itemInEntrance.item == null)
         {
-            TryShowNextEntranceItem();
+            NotifyEntranceItemTaken();
         }
 
         if (completedTask != null)
@@ -1005,7 +1008,7 @@ public class GameManager : Singleton<GameManager>
 
             if (needed <= 0) continue;
 
-            if (itemInEntrance.item == item && itemInEntrance.num > 0)
+            if (itemInEntrance.item == item && itemInEntrance.num > 0 && _currentEntranceDelivery == null)  // 받지 않은 배달 아이템은 회수하지 않음
             {
                 int taken = Mathf.Min(itemInEntrance.num, needed);
                 itemInEntrance.num -= taken;
@@ -1039,7 +1042,7 @@ public class GameManager : Singleton<GameManager>
     void StopTaskAlert(object task)
     {
         if (!_alertingTasks.Remove(task)) return;
-        AudioManager.Instance.StopAlertBeep();
+        if (_alertingTasks.Count == 0) AudioManager.Instance.StopAlertBeep();
     }
 
     /// <summary>

@@ -29,7 +29,8 @@ public class InputActions : IDisposable
 
         public GameActions()
         {
-            Move = map.AddAction("Move")
+            Move = map.AddAction("Move");
+            Move.AddCompositeBinding("2DVector")
                 .With("Up", "<Keyboard>/upArrow")
                 .With("Down", "<Keyboard>/downArrow")
                 .With("Left", "<Keyboard>/leftArrow")
@@ -39,7 +40,8 @@ public class InputActions : IDisposable
             PlaceOne = map.AddAction("PlaceOne", "<Keyboard>/x");
             EntranceAll = map.AddAction("EntranceAll", "<Keyboard>/e");
             EntranceOne = map.AddAction("EntranceOne", "<Keyboard>/r");
-            FastForward = map.AddAction("FastForward", "<Keyboard>/a").AddBinding("<Keyboard>/d");
+            FastForward = map.AddAction("FastForward", "<Keyboard>/a");
+            FastForward.AddBinding("<Keyboard>/d");
             ESC = map.AddAction("ESC", "<Keyboard>/escape");
         }
 

@@ -54,6 +54,7 @@ public class NPCChoiceUI : MonoBehaviour
             slot.tierText.text = GameManager.Instance.GetTrustTier(npc.requiredTrust).tierName;
             slot.tierText.color = eligible ? eligibleColor : lockedColor;
             slot.chooseButton.interactable = eligible;
+            slot.chooseButton.gameObject.SetActive(true);
             NPC capturedNpc = npc;
             slot.chooseButton.onClick.RemoveAllListeners();
             slot.chooseButton.onClick.AddListener(() => OnChooseNpc(capturedNpc));

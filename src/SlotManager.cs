@@ -122,6 +122,7 @@ public class SlotManager : Singleton<SlotManager>
             Destroy(gameObject);
         }
         GO_slots.Clear();
+        slots.Clear();
         slotPos.Clear();
 
         foreach (GameObject gameObject in slotCounts)

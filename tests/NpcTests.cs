@@ -66,6 +66,18 @@ public class NpcTests : GameTest
     }
 
     [Fact]
+    public void DeliveryThatRunsOutNoLongerHoldsBackTheWaitingRequest()
+    {
+        Boot();
+        Do("click startButton", "key a", "key a");
+        Assert.DoesNotContain("우유 2개도 부탁해요.", WaitUntil(9, 45));
+
+        string failed = WaitUntil(9, 51);
+        Assert.Contains("TMP_currentTrustText: \"30\"", failed);
+        Assert.Contains("NPCTalkText: \"우유 2개도 부탁해요.\"", failed);
+    }
+
+    [Fact]
     public void PlaceChangesBeforeATaskAndTheOutsideButtonShowsIt()
     {
         Boot();

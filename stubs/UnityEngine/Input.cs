@@ -23,17 +23,21 @@ namespace UnityEngine.InputSystem
             if (binding != null) AddBinding(binding);
         }
 
-        public InputAction AddBinding(string path)
-        {
-            _keys.Add(KeyOf(path));
-            return this;
-        }
+        public void AddBinding(string path) => _keys.Add(KeyOf(path));
 
         // "2DVector": up / down / left / right parts
-        public InputAction With(string part, string path)
+        public CompositeSyntax AddCompositeBinding(string composite) => new CompositeSyntax(this);
+
+        public struct CompositeSyntax
         {
-            _parts[part.ToLowerInvariant()] = KeyOf(path);
-            return this;
+            readonly InputAction _action;
+            internal CompositeSyntax(InputAction action) { _action = action; }
+
+            public CompositeSyntax With(string part, string path)
+            {
+                _action._parts[part.ToLowerInvariant()] = KeyOf(path);
+                return this;
+            }
         }
 
         static string KeyOf(string path) => path.Substring(path.LastIndexOf('/') + 1).ToLowerInvariant();

@@ -45,7 +45,7 @@ public class PauseManager : MonoBehaviour
         if (IsPaused) return;
 
         IsPaused = true;
-        Singleton<GameManager>.Instance.PauseTime();
+        GameManager.Instance.PauseTime();
         GO_pausePanel.SetActive(true);
     }
 
@@ -54,7 +54,7 @@ public class PauseManager : MonoBehaviour
         if (!IsPaused) return;
 
         IsPaused = false;
-        Singleton<GameManager>.Instance.ResumeTime();
+        GameManager.Instance.ResumeTime();
         GO_pausePanel.SetActive(false);
     }
 }

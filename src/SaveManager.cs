@@ -66,8 +66,8 @@ public static class SaveManager
     {
         AudioSettingsData data = new AudioSettingsData
         {
-            bgmVolume = Singleton<AudioManager>.Instance.GetBGMVolume(),
-            sfxVolume = Singleton<AudioManager>.Instance.GetSFXVolume()
+            bgmVolume = AudioManager.Instance.GetBGMVolume(),
+            sfxVolume = AudioManager.Instance.GetSFXVolume()
         };
         PlayerPrefs.SetString(AudioSettingsKey, JsonUtility.ToJson(data));
         PlayerPrefs.Save();
@@ -82,8 +82,8 @@ public static class SaveManager
         if (!PlayerPrefs.HasKey(AudioSettingsKey)) return;
 
         AudioSettingsData data = JsonUtility.FromJson<AudioSettingsData>(PlayerPrefs.GetString(AudioSettingsKey));
-        Singleton<AudioManager>.Instance.SetBGMVolume(data.bgmVolume);
-        Singleton<AudioManager>.Instance.SetSFXVolume(data.sfxVolume);
+        AudioManager.Instance.SetBGMVolume(data.bgmVolume);
+        AudioManager.Instance.SetSFXVolume(data.sfxVolume);
     }
 
     /// <summary>
@@ -91,24 +91,24 @@ public static class SaveManager
     /// </summary>
     public static void Save()
     {
-        NPC currentNpc = Singleton<GameManager>.Instance.currentNpc;
+        NPC currentNpc = GameManager.Instance.currentNpc;
 
         //현재 NPC 인벤토리를 먼저 스냅샷
         if (currentNpc != null)
-            Singleton<SlotManager>.Instance.SaveLayoutForNpc(currentNpc.npcId);
+            SlotManager.Instance.SaveLayoutForNpc(currentNpc.npcId);
 
         SaveData data = new SaveData
         {
-            currentDay = Singleton<GameManager>.Instance.currentDay,
-            trust = Singleton<GameManager>.Instance.trust,
+            currentDay = GameManager.Instance.currentDay,
+            trust = GameManager.Instance.trust,
             currentNpcId = (object)currentNpc != null ? currentNpc.npcId : null,
         };
 
         //Dictionary를 List로 변환해서 JSON 직렬화 대비
-        foreach (var kvp in Singleton<GameManager>.Instance.GetAllDaysWorkedWith())
+        foreach (var kvp in GameManager.Instance.GetAllDaysWorkedWith())
             data.daysWorkedWith.Add(new NpcDaysEntry { npcId = kvp.Key, days = kvp.Value });
 
-        foreach (var kvp in Singleton<SlotManager>.Instance.GetAllSavedLayouts())
+        foreach (var kvp in SlotManager.Instance.GetAllSavedLayouts())
             data.npcInventories.Add(new SlotSaveEntryList { npcId = kvp.Key, slots = kvp.Value });
 
         string json = JsonUtility.ToJson(data);
@@ -129,26 +129,26 @@ public static class SaveManager
         SaveData data = JsonUtility.FromJson<SaveData>(json);
 
         //GameManager 복원
-        Singleton<GameManager>.Instance.currentDay = data.currentDay;
-        Singleton<GameManager>.Instance.SetTrustFromSave(data.trust);
+        GameManager.Instance.currentDay = data.currentDay;
+        GameManager.Instance.SetTrustFromSave(data.trust);
 
         //Dictionary 복원
         //List를 Dictionary로 변환
         var daysDict = new Dictionary<string, int>();
         foreach (var entry in data.daysWorkedWith) daysDict[entry.npcId] = entry.days;
-        Singleton<GameManager>.Instance.LoadDaysWorkedWith(daysDict);
+        GameManager.Instance.LoadDaysWorkedWith(daysDict);
 
         //List를 Dictionary로 변환
         var layoutsDict = new Dictionary<string, List<SlotManager.SlotSaveEntry>>();
         foreach (var entry in data.npcInventories) layoutsDict[entry.npcId] = entry.slots;
-        Singleton<SlotManager>.Instance.LoadAllSavedLayouts(layoutsDict);
+        SlotManager.Instance.LoadAllSavedLayouts(layoutsDict);
 
         //NPC 포인터는 직렬화 불가 -> npcId로 NPCDatabase에서 복원
-        NPC npc = Singleton<NPCDatabase>.Instance.GetNpcById(data.currentNpcId);
+        NPC npc = NPCDatabase.Instance.GetNpcById(data.currentNpcId);
         if (npc != null)
         {
-            Singleton<GameManager>.Instance.currentNpc = npc;
-            Singleton<SlotManager>.Instance.LoadLayoutForNpc(npc.npcId);
+            GameManager.Instance.currentNpc = npc;
+            SlotManager.Instance.LoadLayoutForNpc(npc.npcId);
         }
         else
         {

@@ -62,7 +62,7 @@ public class SlotManager : Singleton<SlotManager>
         foreach (var entry in entries)
         {
             Slot slot = slots.Find(s => s.ID == entry.slotId);
-            Item item = Singleton<ItemDatabase>.Instance.GetItemById(entry.itemId);
+            Item item = ItemDatabase.Instance.GetItemById(entry.itemId);
             if (slot == null || item == null) continue;
 
             slot.item = item;
@@ -114,7 +114,7 @@ public class SlotManager : Singleton<SlotManager>
         EC_slotCollider.points = points;
 
         //이동 범위 설정
-        Singleton<GameManager>.Instance.movingLimit = new MovingLimit(-slotRangeWidth / 2, slotRangeWidth / 2, slotRangeHeight/2, -slotRangeHeight/2 - new Vector2(0, 0.5f).y);
+        GameManager.Instance.movingLimit = new MovingLimit(-slotRangeWidth / 2, slotRangeWidth / 2, slotRangeHeight/2, -slotRangeHeight/2 - new Vector2(0, 0.5f).y);
 
         //이전 슬롯 제거
         foreach (GameObject gameObject in GO_slots)
@@ -209,7 +209,7 @@ public class SlotManager : Singleton<SlotManager>
             slot.SetNum();
 
             //들고있지 않음을 표시
-            Singleton<GameManager>.Instance.isPicking = false;
+            GameManager.Instance.isPicking = false;
         }
     }
 
@@ -260,24 +260,24 @@ public class SlotManager : Singleton<SlotManager>
         slot.HideNum();
 
         //들고 있는 아이템 칸으로 옮기기
-        Singleton<GameManager>.Instance.pickedItem.item = slot.item;
-        Singleton<GameManager>.Instance.pickedItem.num += slot.num;
+        GameManager.Instance.pickedItem.item = slot.item;
+        GameManager.Instance.pickedItem.num += slot.num;
         slot.num = 0;
 
-        Singleton<GameManager>.Instance.pickedItem.Show();
+        GameManager.Instance.pickedItem.Show();
 
         slot.item = null;
         slot.isItemExist = false;
 
         //들고 있음 표시
-        Singleton<GameManager>.Instance.isPicking = true;
+        GameManager.Instance.isPicking = true;
     }
 
     //슬롯 칸에서 아이템 하나 집기
     public void PickOneItemInSlot(GameObject closestObject)
     {
         Slot slot = closestObject.GetComponent<Slot>();
-        if ((Singleton<GameManager>.Instance.isPicking && slot.item != Singleton<GameManager>.Instance.pickedItem.item) || !slot.isItemExist) return;
+        if ((GameManager.Instance.isPicking && slot.item != GameManager.Instance.pickedItem.item) || !slot.isItemExist) return;
 
         if(slot.num == 1)
         {
@@ -285,15 +285,15 @@ public class SlotManager : Singleton<SlotManager>
             return;
         }
 
-        Singleton<GameManager>.Instance.pickedItem.item = slot.item;
-        Singleton<GameManager>.Instance.pickedItem.num += 1;
+        GameManager.Instance.pickedItem.item = slot.item;
+        GameManager.Instance.pickedItem.num += 1;
         slot.num -= 1;
         slot.SetNum();
 
-        Singleton<GameManager>.Instance.pickedItem.Show();
+        GameManager.Instance.pickedItem.Show();
 
         //들고 있음 표시
-        Singleton<GameManager>.Instance.isPicking = true;
+        GameManager.Instance.isPicking = true;
     }
 
     //NPC 전환 시 starting_items를 빈 슬롯에 랜덤 배치

@@ -925,7 +925,7 @@ public class GameManager : Singleton<GameManager>
         _submitDelayCoroutine = StartCoroutine(SubmitAfterDelay());
     }
 
-    private System.Collections.IEnumerator SubmitAfterDelay()
+    private IEnumerator SubmitAfterDelay()
     {
         yield return new WaitForSeconds(itemSubmitDelaySeconds);
         SubmitItemsFromEntrance();

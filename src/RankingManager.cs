@@ -61,8 +61,8 @@ public class RankingManager : MonoBehaviour
     /// </summary>
     public void OnSignUpClick()
     {
-        string id = TMP_idInputField.text.ToString();
-        string pw = TMP_pwInputField.text.ToString();
+        string id = TMP_idInputField.text;
+        string pw = TMP_pwInputField.text;
 
         if (BackendLogin.Instance.CustomSignUp(id, pw))
         {
@@ -95,8 +95,8 @@ public class RankingManager : MonoBehaviour
     /// </summary>
     public void OnLoginClick()
     {
-        string id = TMP_idInputField.text.ToString();
-        string pw = TMP_pwInputField.text.ToString();
+        string id = TMP_idInputField.text;
+        string pw = TMP_pwInputField.text;
 
         if (BackendLogin.Instance.CustomLogin(id, pw))
         {

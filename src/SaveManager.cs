@@ -101,7 +101,7 @@ public static class SaveManager
         {
             currentDay = GameManager.Instance.currentDay,
             trust = GameManager.Instance.trust,
-            currentNpcId = (object)currentNpc != null ? currentNpc.npcId : null,
+            currentNpcId = currentNpc?.npcId,
         };
 
         //Dictionary를 List로 변환해서 JSON 직렬화 대비

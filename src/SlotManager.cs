@@ -108,13 +108,13 @@ public class SlotManager : Singleton<SlotManager>
         Vector2[] points = new Vector2[5];
         points[0] = new Vector2(-slotRangeWidth / 2, slotRangeHeight / 2);
         points[1] = new Vector2(slotRangeWidth / 2, slotRangeHeight / 2);
-        points[2] = new Vector2(slotRangeWidth / 2, -slotRangeHeight / 2 - new Vector2(0f, 0.5f).y);
-        points[3] = new Vector2(-slotRangeWidth / 2, -slotRangeHeight / 2 - new Vector2(0f, 0.5f).y);
+        points[2] = new Vector2(slotRangeWidth / 2, -slotRangeHeight / 2 - 0.5f);
+        points[3] = new Vector2(-slotRangeWidth / 2, -slotRangeHeight / 2 - 0.5f);
         points[4] = new Vector2(-slotRangeWidth / 2, slotRangeHeight / 2);
         EC_slotCollider.points = points;
 
         //이동 범위 설정
-        GameManager.Instance.movingLimit = new MovingLimit(-slotRangeWidth / 2, slotRangeWidth / 2, slotRangeHeight/2, -slotRangeHeight/2 - new Vector2(0, 0.5f).y);
+        GameManager.Instance.movingLimit = new MovingLimit(-slotRangeWidth / 2, slotRangeWidth / 2, slotRangeHeight/2, -slotRangeHeight/2 - 0.5f);
 
         //이전 슬롯 제거
         foreach (GameObject gameObject in GO_slots)

@@ -34,12 +34,12 @@ public class PickedItem : MonoBehaviour
         ContactFilter2D filter = new ContactFilter2D();
         filter.useTriggers = true;
         Collider2D[] collidersArr = new Collider2D[10]; // 멈춰서 보는 오브젝트 갯수는 많아야 10개 예상
-        int overlapSCount = myTriggerCollider.Overlap(filter, collidersArr);
+        int overlapCount = myTriggerCollider.Overlap(filter, collidersArr);
 
         GameObject closestObject = null;
         float minDistance = float.MaxValue;
 
-        for (int i = 0; i < overlapSCount; i++)
+        for (int i = 0; i < overlapCount; i++)
         {
             float distance = Vector3.Distance(targetPosition, collidersArr[i].transform.position);
             if (distance < minDistance)

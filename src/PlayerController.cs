@@ -46,7 +46,7 @@ public class PlayerController : MonoBehaviour
         pickAllAction.performed += OnPickAll;
         pickOneAction.performed += OnPickOne;
         placeOneAction.performed += OnPlaceOne;
-        entranceAllAction.performed += OnEntanceAll;
+        entranceAllAction.performed += OnEntranceAll;
         entranceOneAction.performed+= OnEntranceOne;
         
         camera = Camera.main;
@@ -127,7 +127,7 @@ public class PlayerController : MonoBehaviour
         }
     }
 
-    void OnEntanceAll(InputAction.CallbackContext context)
+    void OnEntranceAll(InputAction.CallbackContext context)
     {
         if (GameManager.Instance.isPicking)
         {

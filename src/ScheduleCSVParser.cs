@@ -18,19 +18,19 @@ public static class ScheduleCSVParser
 
             string[] col = line.Split(new[] { ',' }, 12);   
             
-            string rawTaskId         = col[0].Trim();
+            string dayTemplateId     = col[0].Trim();
             string npcId             = col[1].Trim();
             ScheduleEventType event_type = ParseEventType(col[2].Trim());
 
-            if (!templateMap.TryGetValue(rawTaskId, out DayScheduleTemplate dayTemplate))
+            if (!templateMap.TryGetValue(dayTemplateId, out DayScheduleTemplate dayTemplate))
             {
                 dayTemplate = new DayScheduleTemplate
                 {
-                    templateId = rawTaskId,
+                    templateId = dayTemplateId,
                     npcId      = npcId,
-                    dayNumber = ParseDayNumber(rawTaskId),
+                    dayNumber = ParseDayNumber(dayTemplateId),
                 };
-                templateMap[rawTaskId] = dayTemplate;
+                templateMap[dayTemplateId] = dayTemplate;
             }
             
             int startHour   = int.Parse(col[4]);

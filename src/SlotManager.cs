@@ -18,7 +18,7 @@ public class SlotManager : Singleton<SlotManager>
     [SerializeField] private float slotGapPixels = 4f;    //슬롯 사이 간격을 픽셀 단위로
 
     //canvasUnitsPerWorldUnit:TextMeshProUGUI 좌표는 Canvas 로컬(유닛) = 월드×200.
-    //텍스트를 슬롯 월드 위치(pos)로 맞추면 pos/200이 파이프스 중앙에서 벗어난 것처럼 보임.
+    //텍스트를 슬롯 월드 위치(pos)로 맞추면 pos/200이 슬롯 중앙에서 벗어난 것처럼 보임.
     //캔버스 좌표만 월드와 같은 배율로 옮기려면 pos.x * canvasUnitsPerWorldUnit.
     [SerializeField] private float canvasUnitsPerWorldUnit = 200f;
 
@@ -97,7 +97,7 @@ public class SlotManager : Singleton<SlotManager>
     {
         float slotSize = slotSizePixels / pixelsPerUnit;          //UI 단위 슬롯 크기
         float slotGap = slotGapPixels / pixelsPerUnit;            //UI 단위 간격
-        float slotScala = slotSize + slotGap;                     //슬롯 중심 간 간격
+        float slotStep = slotSize + slotGap;                      //슬롯 중심 간 간격
         float slotRangeWidth = horizontal_num * slotSize + (horizontal_num + 1) * slotGap;
         float slotRangeHeight = vertical_num * slotSize + (vertical_num + 1) * slotGap;
 
@@ -159,12 +159,12 @@ public class SlotManager : Singleton<SlotManager>
                 slotCounts.Add(num);
 
                 //오른쪽 칸으로
-                currentPos.x += slotScala;
+                currentPos.x += slotStep;
             }
 
             //다음 행 첫 칸으로
             currentPos.x = -slotRangeWidth / 2 + slotGap + slotSize/2;
-            currentPos.y -= slotScala;
+            currentPos.y -= slotStep;
         }
     }
 
